@@ -370,7 +370,7 @@ namespace every_item_is_x
             }
             else
             {
-                // Equipment draws from the tier 1 list, and changeequip below decides whether it
+                // Equipment draws from the tier 1 list, and changeequiptier below decides whether it
                 // is actually replaced.
                 id = tier1i.Value;
             }
@@ -383,7 +383,7 @@ namespace every_item_is_x
             var itemid = (ItemIndex)idrnd;
             if (pi != PickupCatalog.FindPickupIndex("LunarCoin.Coin0"))
             {
-                if (changeequip.Value)
+                if (changeequiptier.Value)
                 {
                     if (pi != PickupCatalog.FindPickupIndex(itemid))
                     {
