@@ -38,6 +38,8 @@ namespace every_item_is_x
         public static ConfigEntry<bool> drone2c;
         public static ConfigEntry<bool> dronemic;
         public static ConfigEntry<bool> megachance;
+        // One generator for every drop: a time-seeded one made per drop repeats within a tick.
+        static readonly System.Random rnd = new System.Random();
 
         //thos is stuff that happens when the game starts (sets up the configs and then prints what every item is ) Then does the change item option
         public void Awake()
@@ -73,11 +75,14 @@ namespace every_item_is_x
             // Reload rereads the config file on every drop, so edits made during a run apply to
             // the next drop without a restart.
             Config.Reload();
-            // Drone mode wins over tiered mode, which wins over the plain list. Drone mode never
-            // calls orig, so the summoned drone stands in for the droplet.
+            // Drone mode wins over tiered mode, which wins over the plain list. Drone mode calls
+            // orig only when no drone is summoned, so a summoned drone stands in for the droplet.
             if (itemtodrone.Value==true)
             {
-                dronechange(pickupIndex,position);//do drone stuff
+                if (!dronechange(pickupIndex,position))//do drone stuff
+                {
+                    orig(pickupIndex, position, velocity);
+                }
                 pickupIndex = PickupCatalog.FindPickupIndex(ItemIndex.None);//make it droo none
             }
             else
@@ -99,7 +104,6 @@ namespace every_item_is_x
         {
             var id = itemtype.Value;
             var idsplit = id.Split('.');
-            var rnd = new System.Random();
             // Next(n) returns 0 to n-1, so each listed id is equally likely. "00.01.02" gives n =
             // 3, and a repeated id is picked more often.
             var rndchose = rnd.Next(idsplit.Length);
@@ -133,11 +137,11 @@ namespace every_item_is_x
         }
 
         /// <summary>
-        /// This picks a drone master by name and summons it at the drop position.
+        /// This picks a drone master by name and summons it at the drop position, and says whether
+        /// it did.
         /// </summary>
-        public void dronechange(PickupIndex pi, Vector3 position)
+        public bool dronechange(PickupIndex pi, Vector3 position)
         {
-            var rnd = new System.Random();
             var rndi = new List<string>();
             int rndp = 0;
             var piDef = PickupCatalog.GetPickupDef(pi);
@@ -149,6 +153,11 @@ namespace every_item_is_x
                 {
                     var iDef = PickupCatalog.GetPickupDef(pi);
                     var itemDef = ItemCatalog.GetItemDef(iDef.itemIndex);
+                    // A pickup that is no item, such as a lunar coin, summons nothing.
+                    if (itemDef == null)
+                    {
+                        return false;
+                    }
                     // These positions are fixed, because rndp 0 to 4 picks them in this order and
                     // the tier values below depend on it.
                     rndi.Add("Drone1Master");//1
@@ -264,12 +273,14 @@ namespace every_item_is_x
                         }.Perform();
 
                     Logger.Log(BepInEx.Logging.LogLevel.None, "quack");
+                    return true;
 
                 }
                 else
                 {
                     piDef = PickupCatalog.GetPickupDef(pi);
-                    // With equipment replacing off, equipment drops summon nothing.
+                    // With equipment replacing off, equipment drops summon nothing and drop as
+                    // they are.
                     if (piDef.equipmentIndex == EquipmentIndex.None)
                     {
                         var summon = new MasterSummon
@@ -284,10 +295,12 @@ namespace every_item_is_x
                         }.Perform();
 
                         Logger.Log(BepInEx.Logging.LogLevel.None, "quack");
+                        return true;
                     }
                 }
                 
             }
+            return false;
         }
         /// <summary>
         /// This works like itemdefaltchange, but the id list comes from the tier of the dropped
@@ -303,6 +316,11 @@ namespace every_item_is_x
             {
                 var ipiDef = PickupCatalog.GetPickupDef(pi);
                 var itemDef = ItemCatalog.GetItemDef(ipiDef.itemIndex);
+                // A pickup that is no item, such as a lunar coin, is not replaced.
+                if (itemDef == null)
+                {
+                    return pi;
+                }
                 Logger.LogError($"{itemDef.tier.ToString() } --------------- {itemDef.name}");
                 Logger.LogError("QUACK!!!");
                 // A tier whose replace option is off returns the original pickup before any id is
@@ -377,7 +395,6 @@ namespace every_item_is_x
             
             //this does the index then changes based on chosen
             var idsplit = id.Split('.');
-            var rnd = new System.Random();
             var rndchose = rnd.Next(idsplit.Length);
             var idrnd = int.Parse(idsplit[rndchose]);
             var itemid = (ItemIndex)idrnd;

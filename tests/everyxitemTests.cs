@@ -91,6 +91,7 @@ public class everyxitemTests
         Assert.Equal("ItemIndex.Crown", Drop("ItemIndex.Battery").droplet);
         Assert.Equal("ItemIndex.Crown", Drop("ItemIndex.Crown").droplet);
         Assert.Equal("ItemIndex.Stopwatch", Drop("EquipmentIndex.Flare").droplet);
+        Assert.Equal("LunarCoin.Coin0", Drop("LunarCoin.Coin0").droplet);
         Configure(tiers.Append("[tier items] replace equipment = False").ToArray());
         Assert.Equal("EquipmentIndex.Flare", Drop("EquipmentIndex.Flare").droplet);
         Configure(tiers.Append("[items] replace equipment = False").ToArray());
@@ -107,8 +108,9 @@ public class everyxitemTests
         Assert.Contains(Drop("ItemIndex.Bandage").drone, new[] { "Drone2Master", "EmergencyDroneMaster" });
         Assert.Equal((null, "Drone2Master"), Drop("ItemIndex.Trophy"));
         Assert.Equal((null, "DroneMissileMaster"), Drop("EquipmentIndex.Flare"));
+        Assert.Equal(("LunarCoin.Coin0", null), Drop("LunarCoin.Coin0"));
         Configure("[drones] replace with drones = True", "[drones] replace equipment = False");
-        Assert.Equal((null, null), Drop("EquipmentIndex.Flare"));
+        Assert.Equal(("EquipmentIndex.Flare", null), Drop("EquipmentIndex.Flare"));
         Assert.Equal((null, "MegaDroneMaster"), Drop("ItemIndex.Crown"));
     }
 
