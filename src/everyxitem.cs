@@ -45,11 +45,11 @@ namespace every_item_is_x
         public void Awake()
         {
             //sets up the configs
-            InitWrap();
+            InitConfig();
 
             //gets the item +idfor every item
             var id = itemtype.Value;
-            // InitWrap must run first because itemtype is null until it is bound. "00.01.02" is
+            // InitConfig must run first because itemtype is null until it is bound. "00.01.02" is
             // logged as "00 01 02 " with a trailing space.
             var idsplit = id.Split('.');
             var printstring = "";
@@ -420,7 +420,7 @@ namespace every_item_is_x
             return pi;
         }
         //creates all the config options and sets them up. 
-        public void InitWrap()
+        public void InitConfig()
         {
             //default 
             itemtype = Config.Bind("items", "replace with", "00.01.02", "get the ids from https://github.com/risk-of-thunder/R2Wiki/wiki/Item-&-Equipment-IDs-and-Names and put it here with a . in-between if multiple");
