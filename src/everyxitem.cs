@@ -64,8 +64,7 @@ namespace every_item_is_x
 
             // Every CreatePickupDroplet call now goes through changedrop, and a droplet only
             // appears when changedrop calls orig.
-            var changeitem = new On.RoR2.PickupDropletController.hook_CreatePickupDroplet(changedrop);
-            On.RoR2.PickupDropletController.CreatePickupDroplet += changeitem;
+            On.RoR2.PickupDropletController.CreatePickupDroplet += changedrop;
 
         }
 
@@ -151,8 +150,7 @@ namespace every_item_is_x
             {
                 if (piDef.equipmentIndex == EquipmentIndex.None)
                 {
-                    var iDef = PickupCatalog.GetPickupDef(pi);
-                    var itemDef = ItemCatalog.GetItemDef(iDef.itemIndex);
+                    var itemDef = ItemCatalog.GetItemDef(piDef.itemIndex);
                     // A pickup that is no item, such as a lunar coin, summons nothing.
                     if (itemDef == null)
                     {
@@ -261,7 +259,7 @@ namespace every_item_is_x
                     // ignoreTeamMemberLimit lets drones spawn past the team cap, and
                     // teamIndexOverride puts them on the player team. The summoner is the first
                     // entry of readOnlyInstancesList, so at least one master must exist.
-                    var summon = new MasterSummon
+                    new MasterSummon
                         {
 
                             masterPrefab = MasterCatalog.FindMasterPrefab(dronename),
@@ -278,12 +276,11 @@ namespace every_item_is_x
                 }
                 else
                 {
-                    piDef = PickupCatalog.GetPickupDef(pi);
                     // With equipment replacing off, equipment drops summon nothing and drop as
                     // they are.
                     if (piDef.equipmentIndex == EquipmentIndex.None)
                     {
-                        var summon = new MasterSummon
+                        new MasterSummon
                         {
 
                             masterPrefab = MasterCatalog.FindMasterPrefab(dronename),
@@ -314,8 +311,7 @@ namespace every_item_is_x
             var piDef = PickupCatalog.GetPickupDef(pi);
             if (piDef.equipmentIndex == EquipmentIndex.None)
             {
-                var ipiDef = PickupCatalog.GetPickupDef(pi);
-                var itemDef = ItemCatalog.GetItemDef(ipiDef.itemIndex);
+                var itemDef = ItemCatalog.GetItemDef(piDef.itemIndex);
                 // A pickup that is no item, such as a lunar coin, is not replaced.
                 if (itemDef == null)
                 {
@@ -409,7 +405,6 @@ namespace every_item_is_x
                 }
                 else
                 {
-                    piDef = PickupCatalog.GetPickupDef(pi);
                     if (piDef.equipmentIndex == EquipmentIndex.None)
                     {
                         pi = PickupCatalog.FindPickupIndex(itemid);
