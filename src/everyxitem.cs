@@ -58,7 +58,7 @@ namespace every_item_is_x
                 printstring = printstring + j + " ";
             }
 
-            Logger.LogError($" I AM ALIVE AND EVERY ITEM IS " + printstring);
+            Logger.LogError(" I AM ALIVE AND EVERY ITEM IS " + printstring);
             Logger.LogError("equipment replaceing is " + changeequip.Value);
 
 
@@ -317,7 +317,7 @@ namespace every_item_is_x
                 {
                     return pi;
                 }
-                Logger.LogError($"{itemDef.tier.ToString() } --------------- {itemDef.name}");
+                Logger.LogError($"{itemDef.tier} --------------- {itemDef.name}");
                 Logger.LogError("QUACK!!!");
                 // A tier whose replace option is off returns the original pickup before any id is
                 // parsed.
